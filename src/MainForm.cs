@@ -213,7 +213,7 @@ namespace ESRI.ArcGIS.JTXUI
         try
         {
           splash = new MainSplash();
-          splash.ProgressMin = 1;
+          splash.ProgressMin = 0;
           splash.ProgressMax = 2;
           splash.SetBitmap(global::ESRI.ArcGIS.JTXUI.Properties.Resources.WMX_App_Splash);
           splash.Update();
