@@ -53,7 +53,7 @@ namespace Tests
     private IJTXApplication App { get { return Reflect.Get<IJTXApplication>(m_form, "m_ipApplication"); } }
 
     /// <summary>Creates the main window and gives it what Initialize gives it behind the licence check.</summary>
-    private MainForm Show(string databaseAlias = "")
+    private void Show(string databaseAlias = "")
     {
       m_form = new MainForm();
       Reflect.Set(m_form, "m_AoInitialize", m_licence);
@@ -62,7 +62,6 @@ namespace Tests
       Control.Attach(application);
       m_form.Show();
       Application.DoEvents();
-      return m_form;
     }
 
     /// <summary>Lets the window manager answer until the condition holds, five seconds at most.</summary>
