@@ -146,6 +146,7 @@ namespace ESRI.ArcGIS.JTXUI
             {
               MessageBox.Show(String.Format(Resources.UnableToCreateConnDir, connpath),
                    Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+              return false;
             }
           }
 
@@ -223,7 +224,7 @@ namespace ESRI.ArcGIS.JTXUI
           splash.ProgressCaption = Resources.InitializingApplication;
           splash.Refresh();
           // The application must exist before Attach. An exception in either step closes the
-          // splash and aborts start-up.
+          // splash, releases the licence and aborts start-up.
           m_ipApplication = new JTXApplication(this, conntype);
           splash.ProgressValue = 1;
 
@@ -241,6 +242,8 @@ namespace ESRI.ArcGIS.JTXUI
           // The splash is null only if its constructor threw.
           if (!(splash == null))
             splash.Close();
+          m_AoInitialize.CheckInExtension(esriLicenseExtensionCode.esriLicenseExtensionCodeJTX);
+          m_AoInitialize.Shutdown();
           return false;
         }
 
@@ -307,7 +310,7 @@ namespace ESRI.ArcGIS.JTXUI
       {
         // A user close is cancelled and handed to m_ipApplication.Shutdown. When that ends in
         // Application.Exit, the form closes again with a different reason, and only that second
-        // pass saves the window settings and shuts down the database.
+        // pass saves the window settings, shuts down the database and releases the licence.
         if (e.CloseReason == CloseReason.UserClosing)
         {
           // Cancel so we can fire the ESRIJTXApplication.Shutdown.
@@ -337,11 +340,14 @@ namespace ESRI.ArcGIS.JTXUI
       }
       finally
       {
-        // Release the license and shutdown the license manager.
-        m_AoInitialize.CheckInExtension(esriLicenseExtensionCode.esriLicenseExtensionCodeJTX);
-        // The extension is checked in before Shutdown, since it was checked out through this same
-        // AoInitialize.
-        m_AoInitialize.Shutdown();
+        // Release the license and shutdown the license manager, unless the close was cancelled.
+        if (!e.Cancel)
+        {
+          m_AoInitialize.CheckInExtension(esriLicenseExtensionCode.esriLicenseExtensionCodeJTX);
+          // The extension is checked in before Shutdown, since it was checked out through this same
+          // AoInitialize.
+          m_AoInitialize.Shutdown();
+        }
       }
     }
 

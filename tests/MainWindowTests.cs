@@ -130,8 +130,8 @@ namespace Tests
       m_form.Close();
       Assert.True(m_form.IsDisposed);
       Assert.Null(application.DatabaseAlias);
-      Assert.Contains("CheckInExtension", m_licence.Calls);
-      Assert.Equal("Shutdown", m_licence.Calls[m_licence.Calls.Count - 1]);
+      // Only the pass that closes releases the licence, not the cancelled user-close pass.
+      Assert.Equal(new[] { "CheckInExtension", "Shutdown" }, m_licence.Calls);
     }
 
     [Fact]
