@@ -15,8 +15,7 @@ namespace ESRI.ArcGIS.JTXUI
         {
             // The Desktop runtime must be bound before any ArcObjects type is created, including
             // the AoInitialize in MainForm.Initialize.
-            bool pOK = ESRI.ArcGIS.RuntimeManager.Bind(ProductCode.Desktop);
-            if (pOK == false)
+            if (!ESRI.ArcGIS.RuntimeManager.Bind(ProductCode.Desktop))
             {
                 MessageBox.Show(Resources.ErrorDesktopBind);
                 return;
