@@ -157,7 +157,7 @@ namespace ESRI.ArcGIS.JTXUI
           // Prod2.jtc, and that suffixed name, not the source name, becomes the default
           // connection.
           int number = 0;
-          string reg_network = connname;
+          string regconnname = connname;
           if (System.IO.File.Exists(newfilename))
           {
             DialogResult overwriteexistingfile = MessageBox.Show(Resources.ConnExistsDoYouWantToOverwrite,
@@ -172,8 +172,8 @@ namespace ESRI.ArcGIS.JTXUI
               while (System.IO.File.Exists(newfilename))
               {
                 number++;
-                reg_network = connname + number.ToString();
-                newfilename = System.IO.Path.Combine(connpath, reg_network + ".jtc");
+                regconnname = connname + number.ToString();
+                newfilename = System.IO.Path.Combine(connpath, regconnname + ".jtc");
               }
             }
             // else it is a yes, so simply overwrite it
@@ -185,11 +185,11 @@ namespace ESRI.ArcGIS.JTXUI
 
           // Register it as the default connection file.
           (Registry.CurrentUser.OpenSubKey(JTXRegEnvironment, true)).SetValue("DEFAULT_JTX_DB",
-                           reg_network);
+                           regconnname);
 
           // Return a message that registration complete.
           MessageBox.Show(String.Format(Resources.ConnectionCreatedDetail,
-                                reg_network), Resources.ConnectionCreated, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                regconnname), Resources.ConnectionCreated, MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
         else
         {
