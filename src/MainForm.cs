@@ -287,10 +287,9 @@ namespace ESRI.ArcGIS.JTXUI
         {
           this.Size = ESRI.ArcGIS.JTXUI.Properties.Settings.Default.FormSize;
 
-          Point formPos = ESRI.ArcGIS.JTXUI.Properties.Settings.Default.FormPosition;
           // Position is restored only when both X and Y are above -100. A saved (-150, 40) is
           // ignored and the default location is kept.
-          if (formPos.X > -100)
+          if (ESRI.ArcGIS.JTXUI.Properties.Settings.Default.FormPosition.X > -100)
           {
             if (ESRI.ArcGIS.JTXUI.Properties.Settings.Default.FormPosition.Y > -100)
             {
