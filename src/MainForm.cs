@@ -120,7 +120,7 @@ namespace ESRI.ArcGIS.JTXUI
         string ext = System.IO.Path.GetExtension(regfilename);
         // ToLower makes the check case-insensitive, so .JTC is accepted. A path with no extension
         // gives an empty string and is rejected.
-        if (!(ext.ToLower() == ".jtc"))
+        if (ext.ToLower() != ".jtc")
         {
           MessageBox.Show(Resources.InputMustBeJTC, Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
           return false;
@@ -240,7 +240,7 @@ namespace ESRI.ArcGIS.JTXUI
         {
           MessageBox.Show(e.Message, Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
           // The splash is null only if its constructor threw.
-          if (!(splash == null))
+          if (splash != null)
             splash.Close();
           m_AoInitialize.CheckInExtension(esriLicenseExtensionCode.esriLicenseExtensionCodeJTX);
           m_AoInitialize.Shutdown();
@@ -487,7 +487,7 @@ namespace ESRI.ArcGIS.JTXUI
     /// </summary>
     private void MainForm_KeyDown(object sender, KeyEventArgs e)
     {
-      if (e.Control == true)
+      if (e.Control)
       {
         if (e.KeyCode == Keys.S)
         {
